@@ -120,7 +120,7 @@ namespace swan
         public Image image;
         private ImageObject _thumbnail;
         public ImageObject thumbnail { get{
-            if(_thumbnail!=null) makeThumb();
+            if(_thumbnail==null) makeThumb();
             return _thumbnail;
         }set {_thumbnail = value;}}
 
@@ -152,7 +152,6 @@ namespace swan
     {
                 this.path = path;
                 this.fileName = fileupload.FileName;
-                this.serverPath = Path.getProjectFilePath() + "/" + fileupload.FileName;
                 fileupload.SaveAs(this.serverPath);
                 this.serverFolder = serverPath.Substring(0, serverPath.LastIndexOf("/"));
                 image = new Bitmap(serverPath);
@@ -168,12 +167,12 @@ namespace swan
         private void saveFileNameNoExtension()
         {
             
-            fileNameNoExtension =  serverPath.Substring(serverPath.LastIndexOf("/"), serverPath.LastIndexOf(".")-serverPath.LastIndexOf("/")+1);
+            fileNameNoExtension =  serverPath.Substring(serverPath.LastIndexOf("/")+1, serverPath.LastIndexOf(".")-serverPath.LastIndexOf("/")-1);
             //save file extension child.
             extension = serverPath.Substring(serverPath.LastIndexOf(".")+1);
             
             //save templateURL for stringTemplate.
-            this._path = "~/" + serverPath.Remove(0, Path.getProjectFilePath().Length);
+            this._path = "~" + serverPath.Remove(0, Path.getProjectFilePath().Length);
 
             this.url = Path.getProjectWebPath() + serverPath.Remove(0, Path.getProjectFilePath().Length);
                 
@@ -185,11 +184,11 @@ namespace swan
             
 
            Image image2 = ImageHandler.resizeImage(this.image, 100, 100);
-           String destinationPath = serverFolder + "/" + fileNameNoExtension + "_thumb" + extension;
+           String destinationPath = serverFolder + "/" + fileNameNoExtension + "_thumb." + extension;
            image2.Save(destinationPath);
-           this.thumbnail = new ImageObject(destinationPath);
+           this.thumbnail = new ImageObject("~" + destinationPath.Remove(0, Path.getProjectFilePath().Length));
 
-           return serverFolder + "/" + fileNameNoExtension + extension;
+           return serverFolder + "/" + fileNameNoExtension + "." + extension;
         }
 
         public void save() 
@@ -215,7 +214,7 @@ namespace swan
                 fileName = fileName.Substring(2);
                 destinationPath = Path.getProjectFilePath() + "/" + fileName;
             }
-            else destinationPath = serverFolder + fileName;
+            else destinationPath = serverFolder + "/" + fileName;
             
             image.Save(destinationPath);
         
@@ -226,7 +225,7 @@ namespace swan
 
         public static Image cropImage(Image img, Rectangle cropArea)
         {
-            if((img.Size.Width >= cropArea.Width) || (img.Size.Height >= cropArea.Height))
+            if((img.Size.Width >= cropArea.Width) && (img.Size.Height >= cropArea.Height))
             {
                 
                 Bitmap bmpImage = new Bitmap(img);

@@ -1,0 +1,93 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace swan.Tests
+{
+    /// Serves the example site through its start script for the tests of one class, and stops it afterwards.
+    public class ExampleSite : IDisposable
+    {
+        public static readonly String Folder = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_swan/example"));
+        private const String Page = "http://127.0.0.1:18080/Default.aspx";
+        private readonly Process server;
+        private readonly HttpClient client = new HttpClient();
+
+        public ExampleSite()
+        {
+            server = Process.Start(new ProcessStartInfo("bash", "\"" + Folder + "/start.sh\" 18080") { UseShellExecute = false });
+            try
+            {
+                for (int i = 0; ; i++)
+                {
+                    try { client.GetStringAsync(Page).Wait(); break; }
+                    catch (AggregateException) when (i < 120 && !server.HasExited) { Thread.Sleep(1000); }
+                }
+                Directory.CreateDirectory(Folder + "/gallery");
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        /// Posts a new 1200 x 600 PNG named fileName back through the button, and returns the page's result.
+        public String postBack(String button, String target, String fileName)
+        {
+            String page = client.GetStringAsync(Page).Result;
+            MultipartFormDataContent form = new MultipartFormDataContent();
+            foreach (String field in new[] { "__VIEWSTATE", "__EVENTVALIDATION" })
+                form.Add(new StringContent(Regex.Match(page, "id=\"" + field + "\" value=\"([^\"]*)\"").Groups[1].Value), field);
+            form.Add(new StringContent(target), "Target");
+            form.Add(new StringContent(button), button);
+            MemoryStream png = new MemoryStream();
+            using (Bitmap b = new Bitmap(1200, 600)) b.Save(png, ImageFormat.Png);
+            form.Add(new ByteArrayContent(png.ToArray()), "FileUpload1", fileName);
+            String answer = client.PostAsync(Page, form).Result.Content.ReadAsStringAsync().Result;
+            return Regex.Match(answer, "<span id=\"Result\">([^<]*)</span>").Groups[1].Value;
+        }
+
+        public void Dispose()
+        {
+            Process.Start("kill", server.Id.ToString()).WaitForExit();
+            server.WaitForExit();
+            if (Directory.Exists(Folder + "/gallery")) Directory.Delete(Folder + "/gallery", true);
+            foreach (String file in Directory.GetFiles(Folder, "swan-*")) File.Delete(file);
+        }
+    }
+
+    public class SiteTests : IClassFixture<ExampleSite>
+    {
+        private readonly ExampleSite site;
+
+        public SiteTests(ExampleSite site)
+        {
+            this.site = site;
+        }
+
+        [Fact]
+        public void SaveRelativeWritesTheUpload()
+        {
+            Assert.Equal("./swan-s5.png", site.postBack("SaveButton", "", "swan-s5.png"));
+            Assert.True(File.Exists(ExampleSite.Folder + "/swan-s5.png"));
+            Assert.Equal("./gallery/swan-s5.png", site.postBack("SaveButton", "gallery", "swan-s5.png"));
+            Assert.True(File.Exists(ExampleSite.Folder + "/gallery/swan-s5.png"));
+        }
+
+        [Fact]
+        public void UploadedImageIsTakenAtTheRootOrAtAGivenPath()
+        {
+            Assert.Equal("/swan-s7.png 800x400 thumbnail /swan-s7_thumb.png", site.postBack("ImageButton", "", "swan-s7.png"));
+            Assert.True(File.Exists(ExampleSite.Folder + "/swan-s7.png"));
+            Assert.Equal("/gallery/photo.jpg 800x400 thumbnail /gallery/photo_thumb.jpg", site.postBack("ImageButton", "~/gallery/photo.jpg", "swan-s7b.png"));
+            Assert.True(File.Exists(ExampleSite.Folder + "/gallery/photo.jpg"));
+            Assert.False(File.Exists(ExampleSite.Folder + "/swan-s7b.png"));
+        }
+    }
+}
