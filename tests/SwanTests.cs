@@ -10,6 +10,11 @@ namespace swan.Tests
     {
         private const String Root = "/tmp/swan-tests";
 
+        static SwanTests()
+        {
+            if (Directory.Exists(Root)) Directory.Delete(Root, true);
+        }
+
         /// Writes a PNG of the given size at a ~/ path under ProjectFilePath and returns that path.
         private static String makeImage(String webPath, int width, int height)
         {
