@@ -30,12 +30,13 @@ namespace swan.Tests
         }
 
         [Fact]
-        public void ResizeKeepsTheRatioFittingTheHeightFirst()
+        public void ResizeKeepsTheRatioWithinBothLimits()
         {
             Image img = new Bitmap(100, 50);
             Assert.Same(img, ImageHandler.resizeImage(img, 200, 200));
             Assert.Equal(new Size(60, 30), ImageHandler.resizeImage(img, 60, 200).Size);
-            Assert.Equal(new Size(80, 40), ImageHandler.resizeImage(img, 60, 40).Size);
+            Assert.Equal(new Size(60, 30), ImageHandler.resizeImage(img, 60, 40).Size);
+            Assert.Equal(new Size(50, 25), ImageHandler.resizeImage(img, 60, 25).Size);
             ImageObject obj = new ImageObject(makeImage("~/s1/a.png", 100, 50));
             obj.resize(60, 200);
             Assert.Equal(new Size(60, 30), obj.image.Size);

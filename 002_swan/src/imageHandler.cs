@@ -128,7 +128,7 @@ namespace swan
         {
             
                 this.path = path;
-                image = new Bitmap(serverPath);
+                image = new Bitmap(new MemoryStream(File.ReadAllBytes(serverPath)));
             
         }
 
@@ -143,7 +143,7 @@ namespace swan
                 this.serverPath = Path.getProjectFilePath() + "/" + fileupload.FileName;
                 fileupload.SaveAs(this.serverPath);
                 this.serverFolder = serverPath.Substring(0, serverPath.LastIndexOf("/"));
-                image = new Bitmap(serverPath);
+                image = new Bitmap(new MemoryStream(File.ReadAllBytes(serverPath)));
                 //filename without extension
                 saveFileNameNoExtension();
     }
@@ -154,7 +154,7 @@ namespace swan
                 this.fileName = fileupload.FileName;
                 fileupload.SaveAs(this.serverPath);
                 this.serverFolder = serverPath.Substring(0, serverPath.LastIndexOf("/"));
-                image = new Bitmap(serverPath);
+                image = new Bitmap(new MemoryStream(File.ReadAllBytes(serverPath)));
                 //filename without extension
                 saveFileNameNoExtension();
     }
@@ -289,7 +289,7 @@ namespace swan
             int xx;
             int yy;
             //pametno za native resolution
-            if (imgToResize.Size.Height > maxY)
+            if (imgToResize.Size.Height > maxY && x_div_y * maxY <= maxX)
             {
                 yy = maxY;
                 xx = (int)(x_div_y * yy);
@@ -328,7 +328,7 @@ namespace swan
 
         public static Image resizeImage(String path, int xMax, int yMax)
         {
-            Bitmap img = new Bitmap(path);
+            Bitmap img = new Bitmap(new MemoryStream(File.ReadAllBytes(path)));
             return resizeImage((Image)img, xMax, yMax);
 
         }
