@@ -13,7 +13,7 @@ namespace swan.Tests
     /// Serves the example site through its start script for the tests of one class, and stops it afterwards.
     public class ExampleSite : IDisposable
     {
-        public static readonly String Folder = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_swan/example"));
+        public static readonly String Folder = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../swan/example"));
         private const String Page = "http://127.0.0.1:18080/Default.aspx";
         private readonly Process server;
         private readonly HttpClient client = new HttpClient();
