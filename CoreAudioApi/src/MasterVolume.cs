@@ -199,7 +199,7 @@ namespace CoreAudioApi
                         // Level 37 is written as 0.37. Reading it back with GetVolumeLevel may
                         // return 36 if the float stored is just under 0.37, because that read
                         // truncates.
-                        device.AudioEndpointVolume.MasterVolumeLevelScalar = ((float) iTargetVolumeLevel) / 100f;
+                        device.AudioEndpointVolume.MasterVolumeLevelScalar = iTargetVolumeLevel / 100f;
                         flag = true;
                     }
                     else

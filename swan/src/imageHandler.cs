@@ -232,7 +232,7 @@ namespace swan
                 Bitmap bmpCrop = bmpImage.Clone(cropArea,
 
                 bmpImage.PixelFormat);
-                return (Image)(bmpCrop);
+                return bmpCrop;
 
             }
             else{
@@ -281,11 +281,11 @@ namespace swan
             int sourceHeight = imgToResize.Height;
 
 
-            if (sourceWidth < maxX && sourceHeight < maxY) return (Image)imgToResize; //no resizing is needed.
+            if (sourceWidth < maxX && sourceHeight < maxY) return imgToResize; //no resizing is needed.
 
 
 
-            float x_div_y = (float)sourceWidth / (float)sourceHeight; //x over y
+            float x_div_y = (float)sourceWidth / sourceHeight; //x over y
             int xx;
             int yy;
             //pametno za native resolution
@@ -311,14 +311,10 @@ namespace swan
             }
 
 
-            int imgX = xx;
-            int imgY = yy;
-
-
-            Bitmap b = new Bitmap(imgX, imgY);
-            Graphics g = Graphics.FromImage((Image)b);
+            Bitmap b = new Bitmap(xx, yy);
+            Graphics g = Graphics.FromImage(b);
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            g.DrawImage(imgToResize, 0, 0, imgX, imgY);
+            g.DrawImage(imgToResize, 0, 0, xx, yy);
             g.Dispose();
 
             return b;
@@ -329,7 +325,7 @@ namespace swan
         public static Image resizeImage(String path, int xMax, int yMax)
         {
             Bitmap img = new Bitmap(new MemoryStream(File.ReadAllBytes(path)));
-            return resizeImage((Image)img, xMax, yMax);
+            return resizeImage(img, xMax, yMax);
 
         }
 
