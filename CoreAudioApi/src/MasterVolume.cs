@@ -24,7 +24,7 @@ namespace CoreAudioApi
         /// </summary>
         public bool GetMicrophoneMuteStatus(ref bool bMicrophoneMute)
         {
-            bool flag = false;
+            bool bResult = false;
             try
             {
                 MMDeviceEnumerator enumerator = new MMDeviceEnumerator();
@@ -36,7 +36,7 @@ namespace CoreAudioApi
                     if (device != null)
                     {
                         bMicrophoneMute = device.AudioEndpointVolume.Mute;
-                        flag = true;
+                        bResult = true;
                     }
                     else
                     {
@@ -54,7 +54,7 @@ namespace CoreAudioApi
                 // here and are logged, with the method returning false.
                 CLog.writeException("unhandled exception", this.methodName(), exception, 0L, null, null);
             }
-            return flag;
+            return bResult;
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace CoreAudioApi
         /// </summary>
         public bool GetVolumeLevel(ref int iVolumeLevel)
         {
-            bool flag = false;
+            bool bResult = false;
             try
             {
                 MMDeviceEnumerator enumerator = new MMDeviceEnumerator();
@@ -75,7 +75,7 @@ namespace CoreAudioApi
                         // The endpoint reports volume as a scalar from 0.0 to 1.0; scaling by 100
                         // and casting truncates toward zero, so 0.499 reads back as 49, not 50.
                         iVolumeLevel = (int) (device.AudioEndpointVolume.MasterVolumeLevelScalar * 100f);
-                        flag = true;
+                        bResult = true;
                     }
                     else
                     {
@@ -91,7 +91,7 @@ namespace CoreAudioApi
             {
                 CLog.writeException("unhandled exception", this.methodName(), exception, 0L, null, null);
             }
-            return flag;
+            return bResult;
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace CoreAudioApi
         /// </summary>
         public bool GetVolumeMuteStatus(ref bool bVolumeMute)
         {
-            bool flag = false;
+            bool bResult = false;
             try
             {
                 MMDeviceEnumerator enumerator = new MMDeviceEnumerator();
@@ -110,7 +110,7 @@ namespace CoreAudioApi
                     if (device != null)
                     {
                         bVolumeMute = device.AudioEndpointVolume.Mute;
-                        flag = true;
+                        bResult = true;
                     }
                     else
                     {
@@ -126,7 +126,7 @@ namespace CoreAudioApi
             {
                 CLog.writeException("unhandled exception", this.methodName(), exception, 0L, null, null);
             }
-            return flag;
+            return bResult;
         }
 
         public string methodName()
@@ -142,7 +142,7 @@ namespace CoreAudioApi
         /// </summary>
         public bool SetMicrophoneMuteStatus(bool bMicrophoneMuteStatus)
         {
-            bool flag = false;
+            bool bResult = false;
             try
             {
                 MMDeviceEnumerator enumerator = new MMDeviceEnumerator();
@@ -152,7 +152,7 @@ namespace CoreAudioApi
                     if (device != null)
                     {
                         device.AudioEndpointVolume.Mute = bMicrophoneMuteStatus;
-                        flag = true;
+                        bResult = true;
                     }
                     else
                     {
@@ -168,7 +168,7 @@ namespace CoreAudioApi
             {
                 CLog.writeException("unhandled exception", this.methodName(), exception, 0L, null, null);
             }
-            return flag;
+            return bResult;
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace CoreAudioApi
         /// </summary>
         public bool SetVolumeLevel(int iTargetVolumeLevel)
         {
-            bool flag = false;
+            bool bResult = false;
             try
             {
                 // Out-of-range input is clamped rather than rejected, so 150 sets 100 and -5 sets
@@ -200,7 +200,7 @@ namespace CoreAudioApi
                         // return 36 if the float stored is just under 0.37, because that read
                         // truncates.
                         device.AudioEndpointVolume.MasterVolumeLevelScalar = iTargetVolumeLevel / 100f;
-                        flag = true;
+                        bResult = true;
                     }
                     else
                     {
@@ -216,7 +216,7 @@ namespace CoreAudioApi
             {
                 CLog.writeException("unhandled exception", this.methodName(), exception, 0L, null, null);
             }
-            return flag;
+            return bResult;
         }
 
         /// <summary>
@@ -225,7 +225,7 @@ namespace CoreAudioApi
         /// </summary>
         public bool SetVolumeMuteStatus(bool bVolumeMuteStatus)
         {
-            bool flag = false;
+            bool bResult = false;
             try
             {
                 MMDeviceEnumerator enumerator = new MMDeviceEnumerator();
@@ -235,7 +235,7 @@ namespace CoreAudioApi
                     if (device != null)
                     {
                         device.AudioEndpointVolume.Mute = bVolumeMuteStatus;
-                        flag = true;
+                        bResult = true;
                     }
                     else
                     {
@@ -251,7 +251,7 @@ namespace CoreAudioApi
             {
                 CLog.writeException("unhandled exception", this.methodName(), exception, 0L, null, null);
             }
-            return flag;
+            return bResult;
         }
     }
 }

@@ -56,10 +56,10 @@ namespace swan
         
          }
          ///Removes character "/" at the end of the path
-         public static String removeEndBackslash(String a)
+         public static String removeEndBackslash(String path)
         {
-            if (a.EndsWith("/")) a = a.Substring(0, a.Length - 1);
-            return a;
+            if (path.EndsWith("/")) path = path.Substring(0, path.Length - 1);
+            return path;
         }
         
         
@@ -183,9 +183,9 @@ namespace swan
         {
             
 
-           Image image2 = ImageHandler.resizeImage(this.image, 100, 100);
+           Image thumbImage = ImageHandler.resizeImage(this.image, 100, 100);
            String destinationPath = serverFolder + "/" + fileNameNoExtension + "_thumb." + extension;
-           image2.Save(destinationPath);
+           thumbImage.Save(destinationPath);
            this.thumbnail = new ImageObject("~" + destinationPath.Remove(0, Path.getProjectFilePath().Length));
 
            return serverFolder + "/" + fileNameNoExtension + "." + extension;
