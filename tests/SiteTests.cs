@@ -74,20 +74,20 @@ namespace swan.Tests
         [Fact]
         public void SaveRelativeWritesTheUpload()
         {
-            Assert.Equal("./swan-s5.png", site.postBack("SaveButton", "", "swan-s5.png"));
-            Assert.True(File.Exists(ExampleSite.Folder + "/swan-s5.png"));
-            Assert.Equal("./gallery/swan-s5.png", site.postBack("SaveButton", "gallery", "swan-s5.png"));
-            Assert.True(File.Exists(ExampleSite.Folder + "/gallery/swan-s5.png"));
+            Assert.Equal("./swan-saved.png", site.postBack("SaveButton", "", "swan-saved.png"));
+            Assert.True(File.Exists(ExampleSite.Folder + "/swan-saved.png"));
+            Assert.Equal("./gallery/swan-saved.png", site.postBack("SaveButton", "gallery", "swan-saved.png"));
+            Assert.True(File.Exists(ExampleSite.Folder + "/gallery/swan-saved.png"));
         }
 
         [Fact]
         public void UploadedImageIsTakenAtTheRootOrAtAGivenPath()
         {
-            Assert.Equal("/swan-s7.png 800x400 thumbnail /swan-s7_thumb.png", site.postBack("ImageButton", "", "swan-s7.png"));
-            Assert.True(File.Exists(ExampleSite.Folder + "/swan-s7.png"));
-            Assert.Equal("/gallery/photo.jpg 800x400 thumbnail /gallery/photo_thumb.jpg", site.postBack("ImageButton", "~/gallery/photo.jpg", "swan-s7b.png"));
+            Assert.Equal("/swan-upload.png 800x400 thumbnail /swan-upload_thumb.png", site.postBack("ImageButton", "", "swan-upload.png"));
+            Assert.True(File.Exists(ExampleSite.Folder + "/swan-upload.png"));
+            Assert.Equal("/gallery/photo.jpg 800x400 thumbnail /gallery/photo_thumb.jpg", site.postBack("ImageButton", "~/gallery/photo.jpg", "swan-elsewhere.png"));
             Assert.True(File.Exists(ExampleSite.Folder + "/gallery/photo.jpg"));
-            Assert.False(File.Exists(ExampleSite.Folder + "/swan-s7b.png"));
+            Assert.False(File.Exists(ExampleSite.Folder + "/swan-elsewhere.png"));
         }
     }
 }

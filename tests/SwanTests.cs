@@ -37,7 +37,7 @@ namespace swan.Tests
             Assert.Equal(new Size(60, 30), ImageHandler.resizeImage(img, 60, 200).Size);
             Assert.Equal(new Size(60, 30), ImageHandler.resizeImage(img, 60, 40).Size);
             Assert.Equal(new Size(50, 25), ImageHandler.resizeImage(img, 60, 25).Size);
-            ImageObject obj = new ImageObject(makeImage("~/s1/a.png", 100, 50));
+            ImageObject obj = new ImageObject(makeImage("~/resize/a.png", 100, 50));
             obj.resize(60, 200);
             Assert.Equal(new Size(60, 30), obj.image.Size);
         }
@@ -45,9 +45,9 @@ namespace swan.Tests
         [Fact]
         public void ResizeAndOverwriteRewritesTheFile()
         {
-            makeImage("~/s2/a.png", 100, 50);
-            ImageHandler.resizeAndOverwrite(Root + "/s2/a.png", 60, 200);
-            Assert.Equal(new Size(60, 30), sizeOf(Root + "/s2/a.png"));
+            makeImage("~/overwrite/a.png", 100, 50);
+            ImageHandler.resizeAndOverwrite(Root + "/overwrite/a.png", 60, 200);
+            Assert.Equal(new Size(60, 30), sizeOf(Root + "/overwrite/a.png"));
         }
 
         [Fact]
@@ -65,11 +65,11 @@ namespace swan.Tests
             Random random = new Random(1);
             for (int x = 0; x < 100; x++)
                 for (int y = 0; y < 50; y++) noise.SetPixel(x, y, Color.FromArgb(random.Next(0x1000000) | unchecked((int) 0xff000000)));
-            Directory.CreateDirectory(Root + "/s4");
-            ImageHandler.saveJpeg(Root + "/s4/low.jpg", noise, 10);
-            ImageHandler.saveJpeg(Root + "/s4/high.jpg", noise, 90);
-            using (Image img = Image.FromFile(Root + "/s4/low.jpg")) Assert.Equal(ImageFormat.Jpeg, img.RawFormat);
-            Assert.True(new FileInfo(Root + "/s4/low.jpg").Length < new FileInfo(Root + "/s4/high.jpg").Length);
+            Directory.CreateDirectory(Root + "/jpeg");
+            ImageHandler.saveJpeg(Root + "/jpeg/low.jpg", noise, 10);
+            ImageHandler.saveJpeg(Root + "/jpeg/high.jpg", noise, 90);
+            using (Image img = Image.FromFile(Root + "/jpeg/low.jpg")) Assert.Equal(ImageFormat.Jpeg, img.RawFormat);
+            Assert.True(new FileInfo(Root + "/jpeg/low.jpg").Length < new FileInfo(Root + "/jpeg/high.jpg").Length);
             Assert.Null(ImageHandler.getEncoderInfo("image/none"));
         }
 
@@ -91,24 +91,24 @@ namespace swan.Tests
         [Fact]
         public void SaveAndSaveAsWriteTheImage()
         {
-            ImageObject img = new ImageObject(makeImage("~/s8/a.png", 100, 50));
+            ImageObject img = new ImageObject(makeImage("~/save/a.png", 100, 50));
             img.resize(60, 200);
             img.save();
-            Assert.Equal(new Size(60, 30), sizeOf(Root + "/s8/a.png"));
+            Assert.Equal(new Size(60, 30), sizeOf(Root + "/save/a.png"));
             img.saveAs("copy.png");
-            Assert.Equal(new Size(60, 30), sizeOf(Root + "/s8/copy.png"));
-            Directory.CreateDirectory(Root + "/s8b");
-            img.saveAs("~/s8b/copy.png");
-            Assert.Equal(new Size(60, 30), sizeOf(Root + "/s8b/copy.png"));
+            Assert.Equal(new Size(60, 30), sizeOf(Root + "/save/copy.png"));
+            Directory.CreateDirectory(Root + "/saveAs");
+            img.saveAs("~/saveAs/copy.png");
+            Assert.Equal(new Size(60, 30), sizeOf(Root + "/saveAs/copy.png"));
         }
 
         [Fact]
         public void ThumbnailIsMadeOnFirstUse()
         {
-            ImageObject img = new ImageObject(makeImage("~/s9/Tulips.png", 200, 100));
+            ImageObject img = new ImageObject(makeImage("~/thumb/Tulips.png", 200, 100));
             ImageObject thumb = img.thumbnail;
-            Assert.Equal("http://localhost:8080/s9/Tulips_thumb.png", thumb.url);
-            Assert.Equal(new Size(100, 50), sizeOf(Root + "/s9/Tulips_thumb.png"));
+            Assert.Equal("http://localhost:8080/thumb/Tulips_thumb.png", thumb.url);
+            Assert.Equal(new Size(100, 50), sizeOf(Root + "/thumb/Tulips_thumb.png"));
             Assert.Same(thumb, img.thumbnail);
             Assert.Equal(img.serverPath, img.makeThumb());
         }
@@ -120,8 +120,8 @@ namespace swan.Tests
             Assert.Equal("http://localhost:8080", Path.getProjectWebPath());
             Assert.Equal(Root + "/site.mdb", Path.getDatabasePath());
             Assert.True(Path.isDBAcces());
-            Assert.True(Path.isFileExisting(makeImage("~/s10/a.png", 1, 1)));
-            Assert.False(Path.isFileExisting("~/s10/b.png"));
+            Assert.True(Path.isFileExisting(makeImage("~/settings/a.png", 1, 1)));
+            Assert.False(Path.isFileExisting("~/settings/b.png"));
         }
     }
 }
